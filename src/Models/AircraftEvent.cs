@@ -45,4 +45,13 @@ public class AircraftEvent
     /// <summary>"ON"/"OFF" from the UI, human-readable for reports and summaries.</summary>
     [JsonIgnore]
     public string DisplayType => Type == "OFF" ? "OFF" : "ON";
+    public string? Colour { get; set; }
+    [JsonIgnore]
+    public string Station => Location;
+    /// <summary>A NOTE event's text is its remarks.</summary>
+    [JsonIgnore]
+    public string Description => Remarks;
+    /// <summary>An OFF event takes the aircraft out of service.</summary>
+    [JsonIgnore]
+    public bool Blocking => Type == "OFF";
 }

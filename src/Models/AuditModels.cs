@@ -91,3 +91,8 @@ public sealed record AuditSearch(AuditNode Query, int Page = 0, int Size = 100, 
 
 /// <summary>One page of an AuditSearch answer.</summary>
 public sealed record AuditPage<T>(List<T> Content, int Page, int Size, long TotalElements, int TotalPages);
+
+/// <summary>One node of the filter tree: a group joins its children with Op (AND or OR); a leaf
+/// compares Field by Operator with Value.</summary>
+public sealed record AuditNode(string? Op = null, List<AuditNode>? Children = null, string? Field = null,
+    string? Operator = null, string? Value = null);

@@ -108,3 +108,88 @@ public class ProblemDetail
     public string? Detail { get; set; }
     public int? Status { get; set; }
 }
+
+/// <summary>
+/// Shared shape of a looked-up place; Offset is minutes east of UTC.
+/// </summary>
+public class LookupRef
+{
+    public long Id { get; set; }
+    public string Name { get; set; } = "";
+    public string? Code { get; set; }
+    public int? Offset { get; set; }
+    public Country? Country { get; set; }
+}
+
+public class Airport
+{
+    public long Id { get; set; }
+    public string Name { get; set; } = "";
+    public string? IataCode { get; set; }
+    public string? IcaoCode { get; set; }
+    public City? City { get; set; }
+}
+
+public class Airline
+{
+    public long Id { get; set; }
+    public string Name { get; set; } = "";
+    public string? IataCode { get; set; }
+}
+
+/// <summary>
+/// The eight ground times are minimum turnarounds in minutes, by domestic/international and
+/// transit.
+/// </summary>
+public class AircraftType
+{
+    public long Id { get; set; }
+    public string Name { get; set; } = "";
+    public string? IataCode { get; set; }
+    public string? IcaoCode { get; set; }
+    public int? GroundD2D { get; set; }
+    public int? GroundD2DTransit { get; set; }
+    public int? GroundD2I { get; set; }
+    public int? GroundD2ITransit { get; set; }
+    public int? GroundI2D { get; set; }
+    public int? GroundI2DTransit { get; set; }
+    public int? GroundI2I { get; set; }
+    public int? GroundI2ITransit { get; set; }
+}
+
+public class AircraftTypeVersion
+{
+    public long Id { get; set; }
+    public AircraftType? AircraftType { get; set; }
+    public int TypeVersion { get; set; }
+    public int Capacity { get; set; }
+    public string Status { get; set; } = "ACTIVE";
+
+    [JsonIgnore]
+    public string VersionLabel =>
+        Formatting.AircraftVersionLabel.Format(AircraftType?.IataCode, AircraftType?.IcaoCode, TypeVersion);
+}
+
+public class Aircraft
+{
+    public long Id { get; set; }
+    public string Tail { get; set; } = "";
+}
+
+/// <summary>
+/// An aircraft's assignment to a type version; a missing date leaves that side open.
+/// </summary>
+public class AircraftVersion
+{
+    public long Id { get; set; }
+    public AircraftTypeVersion? AircraftTypeVersion { get; set; }
+    public DateOnly? Effective { get; set; }
+    public DateOnly? Discontinue { get; set; }
+    public string Status { get; set; } = "ACTIVE";
+}
+
+public class PagedResult<T>
+{
+    public List<T> Content { get; set; } = [];
+    public long TotalElements { get; set; }
+}

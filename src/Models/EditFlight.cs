@@ -36,7 +36,7 @@ public class FlightRevertDto
     public string[] Fields { get; set; } = Array.Empty<string>();
 }
 
-public class FlightEditResult
+public partial class FlightEditResult
 {
     public List<AircraftEvent> Events { get; set; } = new();
 

@@ -51,11 +51,11 @@ public class FlightApplyResult : FlightEditResult
     public int FlightsRemoved { get; set; }
     /// <summary>Response to POST /flight-schedules/preview — the individual legs
     /// that would be generated; nothing is saved. See services/replanning.md §10.2.</summary>
-    public List<FlightPreviewDto>? Flights { get; set; }
+    public List<ScheduledFlight>? Flights { get; set; }
 }
 
 /// <summary>Shared result envelope for flight create/edit/revise/apply/cancel (see API-CONFIRMED.md §6.9, §7.5-§7.7, EDIT-MODES.md §I).</summary>
-public class FlightEditResult
+public partial class FlightEditResult
 {
     public long? ScheduleId { get; set; }
     public GanttFlight? Flight { get; set; }
@@ -112,4 +112,15 @@ public class PlanApplyResultLine
     public string PlanName { get; set; } = "";
     public bool Success { get; set; }
     public string? Message { get; set; }
+}
+
+/// <summary>One leg of a multi-leg ad hoc trip.</summary>
+public class AdhocLegDto
+{
+    public long DepartureAirportId { get; set; }
+    public long ArrivalAirportId { get; set; }
+    [JsonConverter(typeof(LocalDateTimeJsonConverter))]
+    public DateTime DepartureUtc { get; set; }
+    [JsonConverter(typeof(LocalDateTimeJsonConverter))]
+    public DateTime ArrivalUtc { get; set; }
 }

@@ -254,3 +254,14 @@ public class ScheduledFlight
 
     public DateOnly? OperatingDate { get; set; }
 }
+
+public class WeekDays
+{
+    public bool Mon { get; set; }
+    public bool Tue { get; set; }
+    public bool Wed { get; set; }
+    public bool Thu { get; set; }
+    public bool Fri { get; set; }
+    public bool Sat { get; set; }
+    public bool Sun { get; set; }
+}

@@ -70,3 +70,10 @@ public sealed class PrivilegeSearchStore
         }
     }
 }
+
+// A saved privilege filter preset.
+public sealed class PrivilegeSearch
+{
+    public string Name { get; set; } = "";
+    public string Query { get; set; } = "";
+}

@@ -197,3 +197,25 @@ public static class PrivilegeCsv
     internal static string Cell(object? value) =>
         "\"" + (value?.ToString() ?? "").Replace("\"", "\"\"") + "\"";
 }
+
+public sealed class AdministrationRole
+{
+    public long Id { get; set; }
+    public string Name { get; set; } = "";
+}
+
+// A person or a group that could use a privilege; Kind is USER or ROLE.
+public class UsageHolder
+{
+    public long Id { get; set; }
+    public string Name { get; set; } = "";
+    public string Kind { get; set; } = "";
+}
+
+// A user whose effective privileges a change affects.
+public class UserPrivilegeChange
+{
+    public string Username { get; set; } = "";
+    public List<string> Gained { get; set; } = new();
+    public List<string> Lost { get; set; } = new();
+}

@@ -73,3 +73,18 @@ public class ScheduleDstLeg
     public int PlusDay { get; set; }
     public int BlockMinutes { get; set; }
 }
+
+public class ScheduleImpactAffectedFlight
+{
+    public long FlightId { get; set; }
+    public string FlightDesignator { get; set; } = "";
+    public DateOnly? OperatingDate { get; set; }
+}
+
+public class ScheduleDstChange
+{
+    public string Station { get; set; } = "";
+    public DateOnly Date { get; set; }
+    /// <summary>Minutes.</summary>
+    public int Adjustment { get; set; }
+}

@@ -47,3 +47,9 @@ public class PingApplication
     public string? StartedAtUtc { get; set; }
     public long UptimeSeconds { get; set; }
 }
+
+public class PingSession
+{
+    public bool Valid { get; set; }
+    public long? ExpiresInSeconds { get; set; }
+}

@@ -5,7 +5,7 @@ using System.Text.Json.Serialization;
 
 namespace JalneTix.Wpf.Core.Models;
 
-public class ViolationComparison
+public partial class ViolationComparison
 {
     public System.DateTime FromUtc { get; set; }
     public System.DateTime ToUtc { get; set; }
@@ -45,4 +45,11 @@ public record ComparisonCountRow(string Name, int Base, int Plan)
     /// </summary>
     public static string FormatDifference(int difference) =>
         difference.ToString("+0;-0;0", CultureInfo.InvariantCulture);
+}
+
+public class ViolationComparisonCounts
+{
+    public int Total { get; set; }
+    public Dictionary<string, int> ByRule { get; set; } = new();
+    public Dictionary<string, int> BySeverity { get; set; } = new();
 }

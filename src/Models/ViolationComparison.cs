@@ -4,7 +4,7 @@ namespace JalneTix.Wpf.Core.Models;
 /// Promotion-blocking problem deltas (see api-schedule-promote.md §3).
 /// Overlaps cover aircraft-to-aircraft and aircraft-to-occupied-event collisions.
 /// </summary>
-public class ViolationComparison
+public partial class ViolationComparison
 {
     /// <summary>
     /// Only Introduced items block promotion; Resolved and Unchanged are context.

@@ -10,9 +10,16 @@ public sealed class AutocompleteSearch<T> : IDisposable
     private readonly int _minimum;
     private readonly Func<
         string, CancellationToken, Task<PagedResult<T>>> _query;
-    private readonly Func<string?> _error;
+    private readonly Func<string?>? _error;
     private CancellationTokenSource? _request;
     private long _revision;
+
+    public AutocompleteSearch(Func<string, CancellationToken, Task<PagedResult<T>>> query, int minimum, Func<string?>? error = null)
+    {
+        _query = query;
+        _minimum = minimum;
+        _error = error;
+    }
 
     public IReadOnlyList<T> Items { get; private set; } = Array.Empty<T>();
     public long Total { get; private set; }

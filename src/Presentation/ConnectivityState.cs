@@ -87,4 +87,6 @@ namespace JalneTix.Wpf.Core.Presentation
         public static double Jitter(IReadOnlyList<double> values)
             => values.Count < 2 ? 0 : Enumerable.Range(1, values.Count - 1).Select(i => Math.Abs(values[i] - values[i - 1])).Average();
     }
+
+    public enum ConnectivityLight { Checking, Green, Amber, Red }
 }

@@ -28,4 +28,6 @@ namespace JalneTix.Wpf.Core.Presentation
             return inUse ? ExcessRemovalState.InUse : ExcessRemovalState.Empty;
         }
     }
+
+    public enum ExcessRemovalState { NotRegistered, Empty, InUse }
 }

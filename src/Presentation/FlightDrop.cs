@@ -23,4 +23,6 @@ namespace JalneTix.Wpf.Core.Presentation
             return flights[0].Cancelled ? FlightDropAction.ReinstateAndMove : FlightDropAction.Move;
         }
     }
+
+    public enum FlightDropAction { None, Move, ReinstateAndMove, Cancel }
 }

@@ -286,3 +286,5 @@ public static class GanttLayout
     /// </summary>
     private static List<GanttFlight> Unique(IEnumerable<GanttFlight> flights) => flights.GroupBy(f => f.Id).Select(g => g.FirstOrDefault(f => f.GroundMinutesBefore.HasValue) ?? g.First()).OrderBy(f => f.DepartureUtc).ToList();
 }
+
+public enum GroundConnector { None, Overlap, Dotted, DurationOnly }

@@ -99,3 +99,12 @@ public sealed class WindowPlacementStore
         catch (UnauthorizedAccessException) { return false; }
     }
 }
+
+public record WindowBounds(double Left, double Top, double Width, double Height)
+{
+    public double Right => Left + Width;
+    public double Bottom => Top + Height;
+    public bool IsValid => double.IsFinite(Left) && double.IsFinite(Top) && double.IsFinite(Width) && double.IsFinite(Height) && Width > 0 && Height > 0;
+}
+
+public record WindowScreen(string Id, WindowBounds WorkingArea, uint Dpi, bool Primary);

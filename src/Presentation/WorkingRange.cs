@@ -72,3 +72,20 @@ public sealed record WorkingRange(DateOnly From, DateOnly To, IReadOnlyList<Work
         return start < end ? (start, end) : null;
     }
 }
+
+/// <summary>
+/// The window in which a change to a schedule applies inside the working range.
+/// </summary>
+public sealed record WorkingScheduleOperation(DateOnly From, DateOnly To)
+{
+    /// <summary>
+    /// From is the latest of the schedule's effective date, the range start and today; To is the
+    /// earlier of discontinue and the range end. Null when nothing is left.
+    /// </summary>
+    public static WorkingScheduleOperation? For(WorkingRange range, FlightSchedule schedule, DateOnly discontinue, DateOnly today)
+    {
+        var from = new[] { DateOnly.FromDateTime(schedule.Effective), range.From, today }.Max();
+        var to = discontinue < range.To ? discontinue : range.To;
+        return from > to ? null : new WorkingScheduleOperation(from, to);
+    }
+}
