@@ -1,9 +1,11 @@
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Globalization;
 using JalneTix.Wpf.Core.Models;
+using JalneTix.Wpf.Core.Session;
 
 namespace JalneTix.Wpf.Core.Api;
 /// <summary>
@@ -68,5 +70,36 @@ public sealed record BasicDataQuery(
 
         // Keys and values are escaped, so filters containing "&" or "=" cannot split parameters.
         return string.Join("&", values.Select(pair => Uri.EscapeDataString(pair.Key) + "=" + Uri.EscapeDataString(pair.Value)));
+    }
+}
+
+/// <summary>
+/// Calls the server for one session; the HttpClient's base address points at the server.
+/// </summary>
+public sealed class JalneTixApiClient(HttpClient http, SessionContext session)
+{
+    private static readonly JsonSerializerOptions Web = new(JsonSerializerDefaults.Web);
+
+    /// <summary>
+    /// Exchanges the refresh token for new tokens. False when there is no refresh token, or when
+    /// the server refuses it (401 or 403), which ends the session; other error statuses throw.
+    /// </summary>
+    public async Task<bool> RefreshAsync(CancellationToken cancellationToken = default)
+    {
+        // One snapshot: a sign-out or sign-in during the call makes the publish a no-op.
+        var expected = session.Tokens;
+        if (expected.Refresh is null) return false;
+        using var response = await http.PostAsJsonAsync(
+            "api/v1/auth/refresh", new { refreshToken = expected.Refresh }, Web, cancellationToken).ConfigureAwait(false);
+        if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
+        {
+            session.EndSession();
+            return false;
+        }
+        if (!response.IsSuccessStatusCode)
+            throw new ApiException(response.ReasonPhrase ?? "", (int)response.StatusCode);
+        var login = await response.Content.ReadFromJsonAsync<LoginResponse>(Web, cancellationToken).ConfigureAwait(false);
+        session.ReplaceAfterRefresh(expected, login!);
+        return true;
     }
 }
