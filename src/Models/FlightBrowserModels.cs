@@ -44,10 +44,9 @@ public class FlightBrowserRegular
     public string Route => string.Join(" · ", Legs.Select(FormatLeg));
 
     /// <summary>
-    /// A zero offset prints nothing. An offset of 1 prints " +1", and negative offsets are not
-    /// given a sign.
+    /// A zero offset prints nothing. An offset of 1 prints " +1", and -1 prints " -1".
     /// </summary>
-    private static string DayOffset(int days) => days == 0 ? "" : $" +{days}";
+    private static string DayOffset(int days) => days == 0 ? "" : days > 0 ? $" +{days}" : $" {days}";
 
     private static string FormatLeg(FlightBrowserLeg leg)
     {
