@@ -100,4 +100,48 @@ public class ApiTests
         Assert.Equal((502, "Bad Gateway"), (error.StatusCode, error.Message));
         Assert.Equal("old", session.Token);
     }
+
+    [Fact]
+    public void A1_BasicDataQuery_AndSortFields()
+    {
+        var query = new BasicDataQuery("airports", 2, 50, " a&b ", "city.name", "DESC",
+            [new("status", "ACTIVE"), new("country", " "), new("city=x", "1")]);
+        Assert.Equal("page=2&size=50&q=a%26b&sortField=city.name&direction=DESC&status=ACTIVE&city%3Dx=1", query.QueryString());
+        Assert.Equal("page=0&size=100", new BasicDataQuery("airports", Q: " ", Direction: "DESC").QueryString());
+
+        Assert.Equal("city.country.name", BasicDataSort.Field("airports", "City.Country.Name"));
+        Assert.Equal("groundD2Dtransit", BasicDataSort.Field("aircraftTypes", "GroundD2DTransit"));
+        Assert.Equal("modificationDate", BasicDataSort.Field("frequencies", "ModificationDate"));
+        Assert.Null(BasicDataSort.Field("airports", "Tail"));
+        Assert.Null(BasicDataSort.Field("airports", " "));
+        Assert.True(BasicDataSort.Supports("routeLegs", "departureAirport.iataCode"));
+        Assert.False(BasicDataSort.Supports("unknown", "id"));
+        Assert.False(BasicDataSort.Supports("countries", "Name"));
+        Assert.Equal(("tail", "ASC"), BasicDataSort.Default("aircraft"));
+        Assert.Equal(("effective", "ASC"), BasicDataSort.Default("periods"));
+        Assert.Equal(("creationDate", "DESC"), BasicDataSort.Default("unknown"));
+        Assert.All(BasicDataSort.Lists, list => Assert.True(BasicDataSort.Supports(list, BasicDataSort.Default(list).Field)));
+        Assert.Equal(11, BasicDataSort.Lists.Count());
+    }
+
+    [Fact]
+    public async Task A2_ApiFailureHandler_ReportsTransportFailuresButNotPings()
+    {
+        var failing = true;
+        var handler = new ApiFailureHandler
+        {
+            InnerHandler = new Answer(_ => failing ? throw new HttpRequestException("down") : new HttpResponseMessage(HttpStatusCode.InternalServerError)),
+        };
+        var failures = 0;
+        handler.RequestFailed += (_, _) => failures++;
+        var http = new HttpClient(handler) { BaseAddress = new Uri("http://localhost/") };
+
+        await Assert.ThrowsAsync<HttpRequestException>(() => http.GetAsync("api/v1/flights"));
+        await Assert.ThrowsAsync<HttpRequestException>(() => http.GetAsync("/api/v1/system/ping"));
+        Assert.Equal(1, failures);
+
+        failing = false;
+        Assert.Equal(HttpStatusCode.InternalServerError, (await http.GetAsync("api/v1/flights")).StatusCode);
+        Assert.Equal(1, failures);
+    }
 }
