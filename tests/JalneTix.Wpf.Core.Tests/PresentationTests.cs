@@ -273,4 +273,227 @@ public class PresentationTests
         Assert.Equal("To 27MAR27", BrowserRoutes.Heading(null, null, "", "", "", null, new(2027, 3, 27)));
         Assert.Equal("All flights", BrowserRoutes.Heading(null, null, " ", "", "", null, null));
     }
+
+    [Fact]
+    public void P8_CancelLines_ProjectedRowsSeparatorsAndDrag()
+    {
+        var data = Gantt();
+        var rows = GanttLayout.Rows(data, useCancelLines: true);
+
+        Assert.Equal([("D-AIAA", 0d), ("D-AIAB", 48d), ("Cancel", 96d), ("OK-TVA", 152d), ("Cancel", 208d), ("Unassigned", 264d)], rows.Select(row => (row.Row.Tail, row.Top)));
+        Assert.Equal([100L, 101L], rows[0].Row.Flights.Select(flight => flight.Id));
+        Assert.Equal((true, -1L, 1L, 102L), (rows[2].Row.IsCancelLine, rows[2].Row.AircraftId, rows[2].Row.AirlineId, rows[2].Row.Flights.Single().Id));
+        Assert.Equal(("Type 5", 5L, -2L, 1L, 104L), (rows[4].Group.AircraftTypeName, rows[4].Group.AircraftTypeId, rows[4].Row.AircraftId, rows[4].Row.AirlineId, rows[4].Row.Flights.Single().Id));
+        Assert.Equal([105L], rows[5].Row.Flights.Select(flight => flight.Id));
+        Assert.Equal(3, data.Groups[0].Rows[0].Flights.Count);
+        Assert.Equal([148d, 204d], CancelLineLayout.TypeSeparators(rows));
+
+        Assert.Equal(["D-AIAA", "D-AIAB", "Cancel", "OK-TVA", "Cancel", "Cancel", "Unassigned"], GanttLayout.Rows(data, true, showEmptyCancelLines: true).Select(row => row.Row.Tail));
+        var late = CancelLineLayout.Project(data, false, from: Origin.AddHours(10));
+        Assert.Equal(["D-AIAA", "D-AIAB"], late.Groups[0].Rows.Select(row => row.Tail));
+        Assert.Equal([104L], late.Groups.Single(group => group.AircraftTypeId == 5).Rows.Single().Flights.Select(flight => flight.Id));
+        Assert.DoesNotContain(CancelLineLayout.Project(data, false, to: Origin.AddHours(9)).Groups[0].Rows, row => row.IsCancelLine);
+
+        Assert.True(CancelLineLayout.CanDrag([Flight(data, 100), Flight(data, 101)]));
+        Assert.False(CancelLineLayout.CanDrag([Flight(data, 100), Flight(data, 102)]));
+        Assert.False(CancelLineLayout.CanDrag([]));
+        Assert.True(CancelLineLayout.CanDrop(rows[0]));
+        Assert.False(CancelLineLayout.CanDrop(rows[2]));
+        Assert.False(CancelLineLayout.CanDrop(rows[5]));
+        Assert.False(CancelLineLayout.CanDrop(null));
+    }
+
+    [Fact]
+    public void P9_CancelledFlights_PackedIntoLanes()
+    {
+        var data = Gantt();
+        var rows = GanttLayout.Rows(data);
+        var packed = CancelledFlightPacking.Pack(rows, Origin, 1, 1440, false, Measure);
+
+        Assert.Equal([(0d, 96d, 2), (96d, 48d, 1), (152d, 48d, 1), (208d, 48d, 1)], packed.Select(row => (row.Top, row.Height, row.Levels)));
+        Assert.Equal((0d, 0d, 48d), (packed[0].FlightTop(100), packed[0].FlightTop(101), packed[0].FlightTop(102)));
+        Assert.Equal(208d, packed[3].FlightTop(104));
+        var zoomed = CancelledFlightPacking.Pack(rows, Origin, 1, 1440, false, Measure, rowZoom: 1.5);
+        Assert.Equal((144d, 72d, 12d, 84d), (zoomed[0].Height, zoomed[0].LaneHeight, zoomed[0].FlightTop(100), zoomed[0].FlightTop(102)));
+        Assert.Equal(120d, CancelledFlightPacking.Pack(rows, Origin, 1, 1440, false, Measure, rowZoom: 9)[1].Height);
+
+        Assert.Equal(new ChartRect(540, 0, 104, 48), CancelledFlightPacking.Span(Flight(data, 102), Origin, 1, false, Measure));
+        Assert.Equal(("FRA LH402 MUC", "0700 1:30 0730"), (CancelledFlightPacking.Heading(Flight(data, 102)), CancelledFlightPacking.Times(Flight(data, 100), local: true)));
+        var labels = CancelledFlightPacking.Labels(packed[0], Origin, 1, 1440, false, Measure, 16);
+        Assert.Equal(["LH402", "0900", "1000"], labels.Select(label => label.Text));
+        Assert.Equal(new FlightLabel(102, 1, "LH402", new ChartRect(552.5, 51, 35, 16)), labels[0]);
+
+        var doubled = CancelledFlightPacking.Pack(rows, Origin, 1, 1440, false, Measure, rowZoom: 2);
+        Assert.Equal(24d, CancelledFlightPacking.ZoomOffset(packed, doubled, 24, 0, 500));
+        Assert.Equal(20d, CancelledFlightPacking.ZoomOffset(packed, doubled, 1000, 30, 20));
+    }
+
+    [Fact]
+    public void P10_DocumentTabsAndUnsavedEdits()
+    {
+        var workspace = new DocumentWorkspace<string>();
+        var created = 0;
+        var gantt = workspace.Open("gantt", "Gantt", () => $"view {++created}");
+        Assert.Same(gantt, workspace.Open("gantt", "Other", () => $"view {++created}"));
+        var browser = workspace.Open("browser", "Flight browser", () => $"view {++created}");
+        Assert.Equal((2, "Gantt", "view 1", "view 2"), (created, gantt.Title, gantt.Content, browser.Content));
+        Assert.True(workspace.Close(gantt));
+        Assert.False(workspace.Close(gantt));
+        Assert.Equal([browser], workspace.Documents);
+
+        var snapshot = new EditSnapshot();
+        Assert.True(snapshot.HasChanges(new Dictionary<string, object?> { ["name"] = "A" }));
+        snapshot.Accept(new Dictionary<string, object?> { ["name"] = "A", ["seats"] = 180 });
+        Assert.False(snapshot.HasChanges(new Dictionary<string, object?> { ["seats"] = 180, ["name"] = "A" }));
+        Assert.True(snapshot.HasChanges(new Dictionary<string, object?> { ["name"] = "B", ["seats"] = 180 }));
+        Assert.True(snapshot.HasChanges(new Dictionary<string, object?> { ["name"] = "A" }));
+        Assert.True(snapshot.HasChanges(new Dictionary<string, object?> { ["name"] = "A", ["code"] = 180 }));
+    }
+
+    static SystemPing Ping(string status = "UP", string database = "UP", PingSession? session = null) => new()
+    {
+        ServerEpochMs = 1_000_000, ProcessingMs = 20, Status = status, Database = new() { Status = database, LatencyMs = 3 },
+        Application = new() { Version = "1.2", UptimeSeconds = 60 }, Session = session, ServerZone = "Europe/Berlin", ServerUtcOffsetMinutes = 60, ClientAddress = "127.0.0.1",
+    };
+
+    [Fact]
+    public void P11_Connectivity_LightTooltipAndSession()
+    {
+        var state = new ConnectivityState();
+        Assert.Equal(ConnectivityLight.Checking, state.Light);
+        state.Observe(Ping(session: new() { Valid = true, ExpiresInSeconds = 60 }), 999_000, 999_200, 200);
+        Assert.Equal((ConnectivityLight.Green, 180d, 900d), (state.Light, state.LatencyMs!.Value, state.ClockOffsetMs));
+        Assert.Equal("Last 1 samples\nLatency avg 180.0 ms; min 180.0; max 180.0; jitter 0.0 ms\n1: RTT 200.0 ms; latency 180.0 ms\nDatabase: UP, 3 ms" +
+            "\nServer: 1.2; uptime 60 s\nClock offset: +0.900 s\nServer zone: Europe/Berlin (60 minutes)\nClient address: 127.0.0.1", state.Tooltip);
+        Assert.Equal(60, state.SessionSecondsRemaining(999_200));
+        Assert.False(state.SessionExpired(999_200));
+        Assert.True(state.SessionExpired(1_059_100));
+
+        state.ApiFailed();
+        Assert.Equal(ConnectivityLight.Green, state.Light);
+        state.ApiFailed();
+        Assert.Equal(ConnectivityLight.Amber, state.Light);
+        state.Observe(Ping(), 999_000, 999_700, 700);
+        Assert.Equal((ConnectivityLight.Amber, 0, (long?)null, false), (state.Light, state.ConsecutiveFailures, state.SessionSecondsRemaining(999_200), state.SessionExpired(999_200)));
+        state.Failed(1000);
+        Assert.Equal((ConnectivityLight.Red, (double?)null), (state.Light, state.LatencyMs));
+        Assert.EndsWith("3: RTT 1000.0 ms; latency failed ms\nDatabase: UP, 3 ms", state.Tooltip.Split("\nServer:")[0]);
+        for (var i = 0; i < 10; i++) state.Failed(1000);
+        Assert.Equal(10, state.Samples.Count);
+        Assert.Contains("No successful latency samples", state.Tooltip);
+        Assert.Equal(3.5, ConnectivityState.Jitter([10, 14, 11]));
+        Assert.Equal(0, ConnectivityState.Jitter([5]));
+    }
+
+    [Theory]
+    [InlineData("UP", "UP", 0, ConnectivityLight.Green)]
+    [InlineData("DEGRADED", "UP", 0, ConnectivityLight.Amber)]
+    [InlineData("UP", "UP", 600, ConnectivityLight.Amber)]
+    [InlineData("DEGRADED", "DOWN", 600, ConnectivityLight.Red)]
+    public void P11_Connectivity_RedBeforeAmber(string status, string database, int extraRoundTrip, ConnectivityLight expected)
+    {
+        var state = new ConnectivityState();
+        state.Observe(Ping(status, database, new() { Valid = false }), 0, 0, 100 + extraRoundTrip);
+        Assert.Equal(expected, state.Light);
+        Assert.True(state.SessionExpired(0));
+    }
+
+    [Fact]
+    public void P12_CrossTypeEquipment_CandidatesAndLabels()
+    {
+        AircraftTypeVersion Version(long id, long typeId, int number, string status = "ACTIVE") =>
+            new() { Id = id, AircraftType = new() { Id = typeId, IataCode = typeId == 3 ? "320" : null, IcaoCode = "A320", Name = "Airbus" }, TypeVersion = number, Status = status };
+        var (v1, v2, v3, v4) = (Version(1, 3, 2), Version(2, 3, 1), Version(3, 4, 1), Version(4, 3, 3, "INACTIVE"));
+        var assignments = new[]
+        {
+            new AircraftVersion { AircraftTypeVersion = v1, Effective = new(2026, 10, 1), Discontinue = new(2026, 10, 31) },
+            new AircraftVersion { AircraftTypeVersion = v4 },
+            new AircraftVersion { AircraftTypeVersion = v2, Status = "INACTIVE" },
+        };
+
+        Assert.False(CrossTypeEquipment.NeedsConfirmation(3, 3));
+        Assert.True(CrossTypeEquipment.NeedsConfirmation(null, 3));
+        Assert.True(CrossTypeEquipment.NeedsConfirmation(4, 3));
+        Assert.Equal([v1], CrossTypeEquipment.Candidates(3, [new(2026, 10, 15), new(2026, 10, 20)], assignments, [v1, v2, v3, v4]));
+        Assert.Equal([v2, v1], CrossTypeEquipment.Candidates(3, [new(2026, 10, 15), new(2026, 11, 15)], assignments, [v1, v2, v3, v4]));
+        Assert.Empty(CrossTypeEquipment.Candidates(4, [new(2026, 10, 15)], assignments, [v1, v2, v3, v4]));
+
+        Assert.Equal(("320V2", "A320V1", "V3"), (CrossTypeEquipment.Label(v1), CrossTypeEquipment.Label(v3), CrossTypeEquipment.Label(new AircraftTypeVersion { TypeVersion = 3 })));
+        Assert.True(CrossTypeEquipment.IsSavedVersion(v1, 3, "320V2"));
+        Assert.False(CrossTypeEquipment.IsSavedVersion(v1, 4, "320V2"));
+        Assert.False(CrossTypeEquipment.IsSavedVersion(v1, 3, "320V3"));
+        Assert.False(CrossTypeEquipment.IsSavedVersion(v1, 3, "320"));
+        Assert.False(CrossTypeEquipment.IsSavedVersion(v1, 3, "320VX"));
+        Assert.Equal(1L, CrossTypeEquipment.ExplicitVersionId([v1, v2], v1));
+        Assert.Null(CrossTypeEquipment.ExplicitVersionId([v1], v1));
+    }
+
+    [Fact]
+    public void P13_ExcessAircraftRows()
+    {
+        var spare = new GanttRow { AircraftId = 20, Spare = true, Tail = "EXC1", Seq = 4 };
+        var cancel = new GanttRow { IsCancelLine = true, Spare = true, Tail = "Cancel" };
+        Assert.Equal(["CNL", "EXC1", "007", "—"], new[] { cancel, spare, new GanttRow { Seq = 7 }, new GanttRow() }.Select(ExcessAircraftPresentation.FirstColumn));
+        Assert.Equal(["Cancel", "Excess", "D-AIAA"], new[] { cancel, spare, new GanttRow { Tail = "D-AIAA" } }.Select(ExcessAircraftPresentation.Registration));
+
+        var registered = new[] { new ExcessAircraft { AircraftId = 20 } };
+        Assert.Equal(ExcessRemovalState.Empty, ExcessAircraftPresentation.Removal(spare, registered, false));
+        Assert.Equal(ExcessRemovalState.InUse, ExcessAircraftPresentation.Removal(spare, registered, true));
+        Assert.Equal(ExcessRemovalState.InUse, ExcessAircraftPresentation.Removal(spare, [new ExcessAircraft { AircraftId = 20, Flights = 2 }], false));
+        Assert.Equal(ExcessRemovalState.InUse, ExcessAircraftPresentation.Removal(new GanttRow { AircraftId = 20, Spare = true, Flights = [new()] }, registered, false));
+        Assert.Equal(ExcessRemovalState.NotRegistered, ExcessAircraftPresentation.Removal(new GanttRow { AircraftId = 20 }, registered, false));
+        Assert.Equal(ExcessRemovalState.NotRegistered, ExcessAircraftPresentation.Removal(spare, [new ExcessAircraft { AircraftId = 21 }], false));
+    }
+
+    [Fact]
+    public void P14_FlightDrop_Actions()
+    {
+        var data = Gantt();
+        var rows = GanttLayout.Rows(data, useCancelLines: true);
+        var (aircraft, cancelLine, unassigned) = (rows[0], rows[2], rows[5]);
+        GanttFlight[] active = [Flight(data, 103)], cancelled = [Flight(data, 102)];
+
+        Assert.Equal(FlightDropAction.Cancel, FlightDrop.Action(active, cancelLine));
+        Assert.Equal(FlightDropAction.Cancel, FlightDrop.Action([new GanttFlight { AircraftTypeId = 3, AirlineCode = "lh" }], cancelLine));
+        Assert.Equal(FlightDropAction.None, FlightDrop.Action([Flight(data, 105)], cancelLine));
+        Assert.Equal(FlightDropAction.None, FlightDrop.Action([new GanttFlight { AircraftTypeId = 3, AirlineCode = "QS" }], cancelLine));
+        Assert.Equal(FlightDropAction.None, FlightDrop.Action(cancelled, cancelLine));
+        Assert.Equal(FlightDropAction.Move, FlightDrop.Action(active, aircraft));
+        Assert.Equal(FlightDropAction.ReinstateAndMove, FlightDrop.Action(cancelled, aircraft));
+        Assert.Equal(FlightDropAction.None, FlightDrop.Action([.. active, .. cancelled], aircraft));
+        Assert.Equal(FlightDropAction.None, FlightDrop.Action(active, unassigned));
+        Assert.Equal(FlightDropAction.None, FlightDrop.Action(active, null));
+        Assert.False(FlightDrop.CanStart([]));
+    }
+
+    [Fact]
+    public void P15_FlightTypeDefault_ByCountries()
+    {
+        Airport At(long country) => new() { City = new City { Country = new Country { Id = country } } };
+        var (frankfurt, munich, paris) = (At(49), At(49), At(33));
+        Assert.Equal("DOMESTIC", FlightTypeDefault.ForLegs([(frankfurt, munich)]));
+        Assert.Equal("INTERNATIONAL", FlightTypeDefault.ForLegs([(frankfurt, munich), (munich, paris)]));
+        Assert.Equal("DOMESTIC", FlightTypeDefault.ForLegs([(frankfurt, new Airport()), (At(0), paris)]));
+        Assert.Equal("DOMESTIC", FlightTypeDefault.ForLegs([]));
+    }
+
+    [Fact]
+    public void P16_FlightWorkflow_UndoRedoAndSplit()
+    {
+        FlightChangeSet[] history = [new() { Username = "anna" }, new() { Username = "bert", Undone = true, Redoable = true }];
+        Assert.True(FlightWorkflow.CanUndo(history, "anna"));
+        Assert.False(FlightWorkflow.CanUndo(history, "bert"));
+        Assert.True(FlightWorkflow.CanRedo(history));
+        Assert.False(FlightWorkflow.CanRedo(history[..1]));
+
+        Assert.Equal((new DateOnly(2026, 10, 24), new DateOnly(2026, 10, 26)), FlightWorkflow.SplitDates(
+            [new() { OperatingDate = new(2026, 10, 26), DepartureUtc = Origin }, new() { DepartureUtc = new DateTime(2026, 10, 24, 23, 0, 0) }]));
+        Assert.Throws<InvalidOperationException>(() => FlightWorkflow.SplitDates([]));
+
+        var header = new FlightScheduleDto { PlanId = 1, PeriodId = 2, ClearPeriod = true, Effective = Origin, Discontinue = Origin, WeekDays = new(), Version = 3, FlightDesignator = "400" };
+        List<FlightScheduleLegDto> legs = [new() { LegNo = 1 }];
+        Assert.Same(header, FlightWorkflow.SplitChanges(header, legs));
+        Assert.Equal((null, null, null, null, null, null, null, "400"), (header.PlanId, header.PeriodId, header.ClearPeriod, header.Effective, header.Discontinue, header.WeekDays, header.Version, header.FlightDesignator));
+        Assert.Same(legs, header.FlightScheduleLegs);
+    }
 }
