@@ -496,4 +496,126 @@ public class PresentationTests
         Assert.Equal((null, null, null, null, null, null, null, "400"), (header.PlanId, header.PeriodId, header.ClearPeriod, header.Effective, header.Discontinue, header.WeekDays, header.Version, header.FlightDesignator));
         Assert.Same(legs, header.FlightScheduleLegs);
     }
+
+    [Fact]
+    public void P17_GanttLayout_RowsBarsAndRequests()
+    {
+        var data = Gantt();
+        var rows = GanttLayout.Rows(data);
+        Assert.Equal([("D-AIAA", 0d), ("D-AIAB", 48d), ("OK-TVA", 104d), ("Unassigned", 160d)], rows.Select(row => (row.Row.Tail, row.Top)));
+        Assert.Equal("Unassigned", rows[3].Group.AircraftTypeName);
+        Assert.Equal([104L, 105L], rows[3].Row.Flights.Select(flight => flight.Id));
+        Assert.Equal(("D-AIAA", null, "OK-TVA"), (GanttLayout.RowAt(rows, 47.9)?.Row.Tail, GanttLayout.RowAt(rows, 100)?.Row.Tail, GanttLayout.RowAt(rows, 104)?.Row.Tail));
+
+        Assert.Equal(new ChartRect(360, 20, 90, 8), GanttLayout.Bar(Flight(data, 100), Origin, 1, 0));
+        Assert.Equal(new ChartRect(420, 72, 90, 8), GanttLayout.Bar(Flight(data, 103), Origin, 1, 48));
+        Assert.Equal(1, GanttLayout.Bar(new GanttFlight { DepartureUtc = Origin.AddHours(1), ArrivalUtc = Origin }, Origin, 1, 0).Width);
+        Assert.Equal(100L, GanttLayout.Hit(rows[0], 452, 28.5, Origin, 1)?.Id);
+        Assert.Null(GanttLayout.Hit(rows[0], 453, 24, Origin, 1));
+
+        Assert.Equal([GroundConnector.None, GroundConnector.Overlap, GroundConnector.Dotted, GroundConnector.Dotted, GroundConnector.DurationOnly],
+            new int?[] { null, -5, 0, 180, 181 }.Select(GanttLayout.Connector));
+        Assert.Equal([1, 2, 2, 4], new[] { 40, 39.9, 20, 19.9 }.Select(GanttLayout.HourInterval));
+        var tabs = GanttLayout.WeekTabs(new DateTime(2026, 10, 28, 15, 0, 0), DayOfWeek.Monday);
+        Assert.Equal((31, new DateTime(2026, 9, 28), new DateTime(2026, 10, 26)), (tabs.Count, tabs[0], tabs[4]));
+        Assert.Equal(new DateTime(2026, 10, 25), GanttLayout.WeekTabs(new DateTime(2026, 10, 28), DayOfWeek.Sunday)[4]);
+        Assert.Equal([(new DateTime(2026, 9, 30), new DateTime(2026, 10, 31)), (new DateTime(2026, 10, 30), new DateTime(2026, 11, 30)), (new DateTime(2026, 11, 29), new DateTime(2026, 12, 9))],
+            GanttLayout.Requests(new DateTime(2026, 10, 1), new DateTime(2026, 12, 8)));
+        Assert.Equal([(new DateTime(2026, 9, 30), new DateTime(2026, 10, 3))], GanttLayout.Requests(new DateTime(2026, 10, 1), new DateTime(2026, 10, 2)));
+
+        Assert.Equal(["#B0B0B0", "#C62828", "#1565C0", "#757575"], new long[] { 102, 103, 100, 101 }.Select(id => GanttLayout.FlightColour(Flight(data, id))));
+        Assert.Equal(["#000000", "#FFFFFF", "#FFFFFF", "#000000", "#000000"], new[] { "#FFFFFF", "#000000", "#1565C0", "#FBC02D", "red" }.Select(GanttLayout.TextColour));
+
+        Assert.Equal("LH400/25OCT26 FRA0600 LHR0730 J 320V2 D-AIAA Z [Tail locked] | OVERLAP", GanttLayout.Status(Flight(data, 100), "D-AIAA", local: false));
+        Assert.Equal("LH400/25OCT26 FRA0700 LHR0730 J 320V2 D-AIAA Local [Tail locked] | OVERLAP", GanttLayout.Status(Flight(data, 100), "D-AIAA", local: true));
+        Assert.Equal("LH402/25OCT26 FRA0900 MUC1000   Cancel Z — Winter [Cancelled, was on D-AIAA] — Strike", GanttLayout.Status(Flight(data, 102), "Cancel", false, "Winter"));
+    }
+
+    [Fact]
+    public void P17_GanttLayout_LabelsAndMerge()
+    {
+        var data = Gantt();
+        var flights = data.Groups[0].Rows[0].Flights;
+        var labels = GanttLayout.Labels(flights, Origin, 1, 0, 1440, false, Measure);
+        Assert.Equal(["LH400", "LH401", "FRA", "LHR", "LHR", "FRA", "0600", "0730", "0830", "1000", "1:30", "1:30", "1:00"], labels.Select(label => label.Text));
+        Assert.Equal(new FlightLabel(101, 5, "1:00", new ChartRect(466, 29, 28, 16)), labels[^1]);
+        Assert.Equal(["LH401", "LHR", "FRA", "0830", "1000", "1:30", "1:00"],
+            GanttLayout.Labels(flights, Origin, 1, 0, 1440, false, Measure, reserved: [new ChartRect(380, 0, 10, 10)]).Select(label => label.Text));
+        Assert.Equal(["1:00"], GanttLayout.Labels(flights, Origin.AddMinutes(460), 1, 0, 40, false, Measure).Select(label => label.Text));
+
+        var first = Gantt();
+        Flight(first, 101).GroundMinutesBefore = null;
+        var second = Gantt();
+        second.FromUtc = Origin.AddDays(1);
+        second.ToUtc = Origin.AddDays(2);
+        var row = second.Groups[0].Rows[0];
+        row.InServiceWholeWindow = true;
+        row.HasNotes = false;
+        row.Flights.Add(new GanttFlight { Id = 106, DepartureUtc = Origin.AddDays(1) });
+        Flight(second, 101).GroundMinutesBefore = 45;
+        row.Events[0].LockVersion = 2;
+        row.Events[0].Code = "AOG2";
+
+        var merged = GanttLayout.Merge([first, second]);
+        var mergedRow = merged.Groups[0].Rows[0];
+        Assert.Equal((Origin, Origin.AddDays(2), 3, 2), (merged.FromUtc, merged.ToUtc, merged.Groups.Count, merged.Groups[0].Rows.Count));
+        Assert.Equal([100L, 101L, 102L, 106L], mergedRow.Flights.Select(flight => flight.Id));
+        Assert.Equal((45, false, true), (mergedRow.Flights[1].GroundMinutesBefore!.Value, mergedRow.InServiceWholeWindow, mergedRow.HasNotes));
+        Assert.Equal(["AOG2", "NTE"], mergedRow.Events.Select(item => item.Code));
+        Assert.Equal([104L, 105L], merged.Unassigned.Select(flight => flight.Id));
+    }
+
+    [Fact]
+    public void P18_GanttPointerAndSelection()
+    {
+        var data = Gantt();
+        var rows = GanttLayout.Rows(data);
+        ChartHit Hit(double x, double y, double offset = 0) => GanttInteraction.Hit(rows, x, y, 100, 40, offset, Origin, 1);
+        Assert.Equal(new ChartHit(rows[0], Flight(data, 100), false), Hit(460, 64));
+        Assert.Equal(new ChartHit(rows[0], null, true), Hit(50, 64));
+        Assert.Equal(5L, Hit(800, 75).Event?.Id);
+        Assert.Equal(new ChartHit(null, null, false), Hit(500, 30));
+        Assert.Equal(103L, Hit(550, 64, offset: 48).Flight?.Id);
+
+        Assert.Equal([new ChartRect(360, 116, 90, 8), new ChartRect(510, 116, 90, 8)], GanttInteraction.DragGhosts([Flight(data, 100), Flight(data, 101)], Origin, 1, 96));
+        Assert.Equal((Origin.AddMinutes(330), 300d), GanttInteraction.WarningWindow([Flight(data, 101), Flight(data, 100)], 200));
+        Assert.Equal(1000d, GanttInteraction.WarningWindow([Flight(data, 100)], 1000).VisibleMinutes);
+        Assert.Equal([new ChartLine(182, 20, 202, 0), new ChartLine(188, 20, 208, 0), new ChartLine(194, 20, 214, 0)],
+            GanttInteraction.CancelledHatching(new ChartRect(100, 0, 100, 20), 200, 1000));
+        Assert.Equal([90d, 96d, 102d], GanttInteraction.CancelledHatching(new ChartRect(100, 0, 20, 10), 0, 105).Select(line => line.X1));
+        Assert.Equal(["TAIL"], GanttInteraction.RevertFields(Flight(data, 100)));
+        Assert.Equal(["TAIL", "TIME", "EQUIPMENT", "FLIGHT_TYPE", "CANCEL"], GanttInteraction.RevertFields(new GanttFlight { ScheduleId = 1, TailLocked = true, TimeOverride = true, EquipmentOverride = true, FlightTypeOverride = true, Cancelled = true }));
+        Assert.Empty(GanttInteraction.RevertFields(Flight(data, 102)));
+
+        ChartHit Hover(double x, double y, params FlightLabel[] labels) => GanttHover.Hit(rows, labels, x, y, 100, 40, 0, Origin, 1);
+        var label = new FlightLabel(101, 1, "LH401", new ChartRect(537.5, 3, 35, 16));
+        Assert.Equal(101L, Hover(645, 50, label).Flight?.Id);
+        Assert.Equal(102L, Hover(645, 50).Flight?.Id);
+        Assert.Equal(102L, Hover(645, 50, label with { Priority = 5 }).Flight?.Id);
+        Assert.Equal((null, 5L), (Hover(800, 75, label).Flight, Hover(800, 75, label).Event?.Id));
+        Assert.Equal(new ChartHit(rows[0], null, true), Hover(50, 50, label));
+        Assert.Equal("Cancelled, was on D-AIAA\nLeg 1 of 2 (AAA-BBB)\nRemarks:\nStrike", GanttHover.Tooltip(Flight(data, 102), "Leg 1 of 2 (AAA-BBB)"));
+        Assert.Equal("Cancelled, was on unassigned", GanttHover.Tooltip(new GanttFlight { Cancelled = true, Remark = " " }, " "));
+        Assert.Null(GanttHover.Tooltip(Flight(data, 101)));
+
+        var selection = new GanttSelection();
+        selection.SelectFlight(104, false);
+        selection.SelectFlight(3, true);
+        selection.SelectFlight(5, true);
+        selection.SelectFlight(5, true);
+        Assert.Equal([104L, 3L], selection.Flights.Order().Reverse());
+        selection.SelectAircraft(99, false);
+        selection.SelectAircraft(10, true);
+        selection.SelectAircraft(20, true);
+        Assert.Equal([10L, 20L], selection.Aircraft);
+        selection.SelectAircraft(10, true);
+        selection.SelectAircraft(99, true);
+        selection.Retain(data);
+        Assert.Equal([104L], selection.Flights);
+        Assert.Equal([20L], selection.Aircraft);
+        selection.SelectFlight(100, false);
+        Assert.Equal([100L], selection.Flights);
+        selection.Clear();
+        Assert.Equal((0, 0), (selection.Flights.Count, selection.Aircraft.Count));
+    }
 }
