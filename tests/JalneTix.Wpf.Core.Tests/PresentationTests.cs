@@ -618,4 +618,177 @@ public class PresentationTests
         selection.Clear();
         Assert.Equal((0, 0), (selection.Flights.Count, selection.Aircraft.Count));
     }
+
+    [Fact]
+    public void P19_GanttNavigation_StepPanAndZoom()
+    {
+        var weeks = GanttNavigationStep.FromFrequency(new Frequency { Id = 2, Name = "2 Weeks", Unit = "WEEK", Count = 2 });
+        Assert.Equal(("Step: 2 Weeks (14 days)", 2L, new DateTime(2026, 10, 11)), (weeks.Tooltip, weeks.FrequencyId!.Value, weeks.Move(Origin, -1)));
+        Assert.Equal(("Step: 1 Day (1 days)", new DateTime(2026, 10, 26)), (GanttNavigationStep.OneDay.Tooltip, GanttNavigationStep.OneDay.Move(Origin, 1)));
+        var month = new GanttNavigationStep(null, "1 Month", "MONTH", 1);
+        Assert.Equal(("Step: 1 Month (1 calendar months)", new DateTime(2027, 2, 28)), (month.Tooltip, month.Move(new DateTime(2027, 1, 31), 1)));
+        Assert.Equal(new DateTime(2029, 2, 28), new GanttNavigationStep(null, "1 Year", "YEAR", 1).Move(new DateTime(2028, 2, 29), 1));
+        var hours = new GanttNavigationStep(null, "6 Hours", "HOUR", 6);
+        Assert.Equal("Step: 6 Hours (HOUR)", hours.Tooltip);
+        Assert.Throws<ArgumentException>(() => hours.Move(Origin, 1));
+        Assert.Throws<OverflowException>(() => new GanttNavigationStep(null, "Far", "DAY", int.MaxValue).Move(Origin, 2));
+
+        Assert.Equal((Origin.AddMinutes(-60), 70d), GanttPan.Move(Origin, 100, 120, 30, 2, 500));
+        Assert.Equal((Origin.AddMinutes(60), 0d), GanttPan.Move(Origin, 10, -60, 30, 1, 500));
+        Assert.Equal(0d, GanttPan.Move(Origin, 100, 0, -30, 1, -5).VerticalOffset);
+        Assert.Equal(DateTime.MinValue, GanttPan.Move(DateTime.MinValue.AddMinutes(1), 0, 1000, 0, 1, 0).Start);
+        Assert.Equal(DateTimeKind.Utc, GanttPan.Move(DateTime.SpecifyKind(Origin, DateTimeKind.Utc), 0, 10, 0, 1, 0).Start.Kind);
+        Assert.Throws<ArgumentOutOfRangeException>(() => GanttPan.Move(Origin, 0, 10, 0, 0, 0));
+
+        Assert.Equal((Origin.AddMinutes(60), 1.25), GanttZoom.Wheel(Origin, 1, 1440, 300, 120));
+        Assert.Equal((Origin.AddMinutes(-75), 0.8), GanttZoom.Wheel(Origin, 1, 1440, 300, -120));
+        Assert.Equal((Origin.AddMinutes(288), 1.25), GanttZoom.Wheel(Origin, 1, 1440, 2000, 120));
+        Assert.Equal(6.4, GanttZoom.Wheel(Origin, 6, 1440, 0, 120).Scale);
+        Assert.Equal(1440 / 44640d, GanttZoom.Wheel(Origin, 0.04, 1440, 0, -1200).Scale);
+        Assert.Equal((Origin, 1d), GanttZoom.Wheel(Origin, 1, 1440, 300, 0));
+        Assert.Equal((Origin, 1d), GanttZoom.Wheel(Origin, 1, 0, 300, 120));
+    }
+
+    [Fact]
+    public void P20_ProblemMarkers()
+    {
+        var data = Gantt();
+        var rows = GanttLayout.Rows(data);
+        ViolationRule[] rules =
+        [
+            new() { Rule = "OVERLAP", Severity = "ERROR", Enabled = true }, new() { Rule = "TURNAROUND", Severity = "WARNING", Enabled = true },
+            new() { Rule = "CURFEW", Severity = "ERROR" }, new() { Rule = "NOTICE", Severity = "INFO", Enabled = true },
+        ];
+        Assert.Equal("ERROR", ProblemPresentation.MarkerSeverity(["TURNAROUND", "OVERLAP"], rules));
+        Assert.Equal("WARNING", ProblemPresentation.MarkerSeverity(["UNKNOWN", "TURNAROUND"], rules));
+        Assert.Null(ProblemPresentation.MarkerSeverity(["CURFEW", "NOTICE"], rules));
+        Assert.Throws<ArgumentException>(() => ProblemPresentation.MarkerSeverity([], [rules[0], rules[0]]));
+        Assert.Equal([3, 2, 1, 0], ProblemPresentation.Severities.Append("FATAL").Select(ProblemPresentation.Rank));
+
+        Assert.Equal(new ChartRect(360, 19, 8, 8), ProblemPresentation.Marker(Flight(data, 100), Origin, 1, 0, 1440));
+        Assert.Equal(new ChartRect(0, 19, 8, 8), ProblemPresentation.Marker(Flight(data, 100), Origin.AddHours(7), 1, 0, 1440));
+        Assert.Equal(new ChartRect(292, 19, 8, 8), ProblemPresentation.Marker(Flight(data, 100), Origin, 1, 0, 300));
+
+        GanttMarkerTarget? Hit(double x, double y, DateTime start, params ViolationRule[] settings) =>
+            ProblemPresentation.HitMarker(rows, x, y, 100, start, 1, 1440, settings);
+        Assert.Equal(new GanttMarkerTarget(rows[0], Flight(data, 100), false), Hit(469, 28, Origin, rules));
+        Assert.Null(Hit(469, 28, Origin, rules[1..]));
+        Assert.Null(Hit(469, 28, Origin.AddHours(8), rules));
+        Assert.Equal(new GanttMarkerTarget(rows[0], null, false), Hit(70, 20, Origin));
+        Assert.Equal(new GanttMarkerTarget(rows[0], null, true), Hit(90, 20, Origin));
+        Assert.Null(Hit(70, 60, Origin));
+        Assert.Null(Hit(70, 100, Origin));
+    }
+
+    [Fact]
+    public void P21_ArrivalSuggestion()
+    {
+        RouteLeg Route(long? typeId, int duration, string status = "ACTIVE") => new()
+        {
+            Airline = new() { Id = 1 }, DepartureAirport = new() { Id = 10 }, ArrivalAirport = new() { Id = 20 },
+            AircraftType = typeId is { } id ? new() { Id = id } : null, FlightDuration = duration, Status = status,
+        };
+        RouteLeg[] routes = [Route(3, 95), Route(null, 100), Route(4, 80, "INACTIVE"), Route(5, 0)];
+        Assert.Same(routes[0], ScheduleArrivalSuggestion.FindDuration(routes, 1, 10, 20, 3));
+        Assert.Equal([routes[1], routes[1], routes[1]], new long?[] { 4, 5, null }.Select(type => ScheduleArrivalSuggestion.FindDuration(routes, 1, 10, 20, type)));
+        Assert.Null(ScheduleArrivalSuggestion.FindDuration(routes, 2, 10, 20, 3));
+        Assert.Null(ScheduleArrivalSuggestion.FindDuration(routes, 1, 20, 10, 3));
+
+        var (frankfurt, newYork, tokyo) = (new City { Id = 1, Offset = 60 }, new City { Id = 2, Offset = -300 }, new City { Id = 3, Offset = 540 });
+        DstRule[] rules =
+        [
+            new() { City = frankfurt, Adjustment = 60, Effective = new DateTime(2026, 3, 29, 2, 0, 0), Discontinue = new DateTime(2026, 10, 25, 3, 0, 0) },
+            new() { City = newYork, Adjustment = 60, Effective = new DateTime(2026, 3, 8, 2, 0, 0), Discontinue = new DateTime(2026, 11, 1, 2, 0, 0) },
+            new() { City = newYork, Adjustment = 30, Effective = new DateTime(2026, 1, 1), Discontinue = new DateTime(2026, 12, 31), Status = "INACTIVE" },
+        ];
+        Assert.Equal((new TimeOnly(6, 0), 0), ScheduleArrivalSuggestion.CalculateLocal(new(2026, 7, 1), new(10, 0), 120, frankfurt, newYork, rules));
+        Assert.Equal((new TimeOnly(14, 0), 0), ScheduleArrivalSuggestion.CalculateLocal(new(2026, 12, 1), new(10, 0), 600, frankfurt, newYork, rules));
+        Assert.Equal((new TimeOnly(9, 0), 1), ScheduleArrivalSuggestion.CalculateLocal(new(2026, 12, 1), new(23, 0), 120, frankfurt, tokyo, rules));
+        Assert.Equal((new TimeOnly(12, 0), -1), ScheduleArrivalSuggestion.CalculateLocal(new(2026, 12, 1), new(1, 0), 60, tokyo, newYork, rules));
+
+        Assert.Equal((new TimeOnly(1, 0), 1), ScheduleArrivalSuggestion.Calculate(new(23, 30), 90));
+        Assert.Equal((new TimeOnly(0, 0), 2), ScheduleArrivalSuggestion.Calculate(new(0, 0), 2880));
+    }
+
+    [Fact]
+    public void P22_ScheduleDateMessages()
+    {
+        Assert.True(ScheduleDatePresentation.Widened(new WeekDays { Mon = true }, new WeekDays { Mon = true, Tue = true }));
+        Assert.False(ScheduleDatePresentation.Widened(new WeekDays { Mon = true, Tue = true }, new WeekDays { Mon = true }));
+        Assert.True(ScheduleDatePresentation.Widened(null, new WeekDays { Sun = true }));
+        Assert.False(ScheduleDatePresentation.Widened(null, new WeekDays()));
+        Assert.Equal("Dates adjusted to 25OCT26 0905 – 27MAR27 2330.", ScheduleDatePresentation.Adjusted(new DateTime(2026, 10, 25, 9, 5, 0), new DateTime(2027, 3, 27, 23, 30, 0)));
+    }
+
+    static readonly WindowScreen Screen1 = new("DISPLAY1", new WindowBounds(0, 0, 1920, 1040), 96, true);
+    static readonly WindowScreen Screen2 = new("DISPLAY2", new WindowBounds(1920, 0, 2560, 1400), 144, false);
+    static readonly SavedWindowPlacement Saved = new(new WindowBounds(-50, 100, 800, 600), false, "display1", 96);
+
+    [Theory]
+    [InlineData(-50, 100, 800, 96, 1, true)]
+    [InlineData(1820, 100, 800, 96, 1, true)]
+    [InlineData(1821, 100, 800, 96, 1, false)]
+    [InlineData(0, 991, 800, 96, 1, false)]
+    [InlineData(0, 0, 1921, 96, 1, false)]
+    [InlineData(0, 0, double.NaN, 96, 1, false)]
+    [InlineData(0, 0, 800, 144, 1, false)]
+    [InlineData(0, 0, 800, 96, 2, false)]
+    public void P23_WindowPlacement_Fits(double left, double top, double width, uint dpi, int version, bool fits) =>
+        Assert.Equal(fits, WindowPlacement.Fits(new SavedWindowPlacement(new WindowBounds(left, top, width, 600), true, "display1", dpi, version), Screen1));
+
+    [Fact]
+    public void P23_WindowPlacement_ResolveAndStore()
+    {
+        Assert.False(WindowPlacement.Fits(null, Screen1));
+        Assert.False(WindowPlacement.Fits(Saved, Screen2));
+        Assert.Equal(new WindowPlacementDecision(Saved.NormalBounds, false, Screen1), WindowPlacement.Resolve(Saved, [Screen2, Screen1], null));
+        Assert.Equal(new WindowPlacementDecision(new WindowBounds(2300, 100, 1800, 1200), true, Screen2), WindowPlacement.Resolve(null, [Screen1, Screen2], "DISPLAY2"));
+        Assert.Equal(new WindowPlacementDecision(new WindowBounds(360, 120, 1200, 800), true, Screen1), WindowPlacement.Resolve(null, [Screen2, Screen1], "display2"));
+        Assert.Equal(Screen2, WindowPlacement.Resolve(Saved, [Screen2], null).Screen);
+        Assert.Throws<InvalidOperationException>(() => WindowPlacement.Resolve(null, [], null));
+
+        var directory = Path.Combine(Path.GetTempPath(), "jalnetix-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            var store = new WindowPlacementStore(Path.Combine(directory, "window.json"));
+            Assert.Null(store.Load());
+            Assert.True(store.Save(Saved));
+            Assert.Equal(Saved, store.Load());
+            Assert.Single(Directory.GetFiles(directory));
+            Assert.True(store.Save(Saved with { Dpi = 0 }));
+            Assert.Null(store.Load());
+            File.WriteAllText(store.Path, "{");
+            Assert.Null(store.Load());
+            Assert.True(store.Clear());
+            Assert.False(File.Exists(store.Path));
+            Assert.True(store.Clear());
+        }
+        finally { Directory.Delete(directory, true); }
+    }
+
+    [Fact]
+    public void P24_WorkingRange()
+    {
+        var range = new WorkingRange(new(2026, 11, 1), new(2026, 11, 30), [new(3, "A320"), new(4, "B737")]);
+        Assert.Equal((30, new DateTime(2026, 11, 1), new DateTime(2026, 12, 1)), (range.Days, range.FromUtc, range.EndUtc));
+        Assert.Equal([true, false, false], new[] { new DateTime(2026, 11, 30, 23, 59, 0), new DateTime(2026, 12, 1), new DateTime(2026, 10, 31, 23, 59, 0) }.Select(range.Contains));
+        Assert.Equal([true, false, false], new long?[] { 3, 5, null }.Select(range.AllowsType));
+        Assert.True((range with { AircraftTypes = [] }).AllowsType(null));
+        Assert.Equal("Range 01NOV26 - 30NOV26 · A320, B737", range.Label);
+
+        var period = new Period { Id = 8, Name = "Winter", Effective = new DateTime(2026, 11, 1), Discontinue = new DateTime(2026, 11, 30) };
+        var fromPeriod = WorkingRange.FromPeriod(period, []);
+        Assert.Equal(("Winter (01NOV26–30NOV26) · All types", 8L), (fromPeriod.Label, fromPeriod.PeriodId!.Value));
+        Assert.Equal("Range 01NOV26 - 29NOV26 · All types", (fromPeriod with { To = new(2026, 11, 29) }).Label);
+        Assert.Throws<ArgumentException>(() => WorkingRange.FromPeriod(new Period { Discontinue = period.Discontinue }, []));
+        Assert.Equal(new DateOnly(2026, 11, 30), WorkingRange.ToFromDays(new(2026, 11, 1), 30));
+
+        Assert.Equal(range.FromUtc, range.ClampStart(new DateTime(2026, 10, 30), 1440));
+        Assert.Equal(new DateTime(2026, 11, 30), range.ClampStart(new DateTime(2026, 11, 30, 12, 0, 0), 1440));
+        Assert.Equal(new DateTime(2026, 11, 10), range.ClampStart(new DateTime(2026, 11, 10), 1440));
+        Assert.Equal(range.FromUtc, range.ClampStart(new DateTime(2026, 11, 10), 100_000));
+        Assert.Equal((new DateTime(2026, 11, 1), new DateTime(2026, 11, 2)), range.Clamp(new DateTime(2026, 10, 30), new DateTime(2026, 11, 2)));
+        Assert.Equal((new DateTime(2026, 11, 5), new DateTime(2026, 12, 1)), range.Clamp(new DateTime(2026, 11, 5), new DateTime(2026, 12, 5)));
+        Assert.Null(range.Clamp(new DateTime(2026, 10, 1), new DateTime(2026, 10, 5)));
+    }
 }
