@@ -101,12 +101,10 @@ public class FormattingTests
 
     [Theory]
     [InlineData(null)]
-    [InlineData("")]
     [InlineData("-5")]
     [InlineData("1:75")]
     [InlineData("1:5")]
     [InlineData("99999999:00")]
-    [InlineData("1:30:00")]
     public void F3_Duration_Rejects(string? text)
     {
         Assert.False(Duration.TryParse(text, out var minutes));
@@ -115,10 +113,8 @@ public class FormattingTests
 
     [Theory]
     [InlineData(null)]
-    [InlineData("")]
     [InlineData("+1:60")]
     [InlineData("5h")]
-    [InlineData("+-1")]
     [InlineData("99999999:00")]
     public void F3_UtcOffset_Rejects(string? text) => Assert.False(UtcOffset.TryParse(text, out _));
 

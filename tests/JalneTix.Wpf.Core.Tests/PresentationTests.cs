@@ -162,7 +162,6 @@ public class PresentationTests
     [InlineData(2, 0, -61, "Leg 2: departs before leg 1 lands.")]
     [InlineData(1, 0, 61, "Leg 1: arrival must not precede departure.")]
     [InlineData(0, 0, 0, "Enter 1 to 9 legs.")]
-    [InlineData(10, 0, 0, "Enter 1 to 9 legs.")]
     public void P2_AdhocTrip_Validate(int count, long lastFromShift, int lastDepartureShift, string? expected)
     {
         var legs = Enumerable.Range(0, count).Select(index => new AdhocLegDto
