@@ -93,7 +93,7 @@ public sealed class JalneTixApiClient(HttpClient http, SessionContext session)
             "api/v1/auth/refresh", new { refreshToken = expected.Refresh }, Web, cancellationToken).ConfigureAwait(false);
         if (response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden)
         {
-            session.EndSession();
+            session.EndSession(expected);
             return false;
         }
         if (!response.IsSuccessStatusCode)

@@ -65,7 +65,7 @@ public static class BasicDataBulk
         if (field.Type == "DATE") return DateOnly.ParseExact(
             text,
             "yyyy-MM-dd",
-            CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
+            CultureInfo.InvariantCulture).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         if (field.Type != "INTEGER") return text;
         var duration = (list == "routeLegs" && field.Name is "flightDuration" or "tolerance")
             || (list == "aircraftTypes" && field.Name.StartsWith("ground", StringComparison.Ordinal));

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json.Serialization;
 using JalneTix.Wpf.Core.Formatting;
 
@@ -46,7 +47,7 @@ public class FlightBrowserRegular
     /// <summary>
     /// A zero offset prints nothing. An offset of 1 prints " +1", and -1 prints " -1".
     /// </summary>
-    private static string DayOffset(int days) => days == 0 ? "" : days > 0 ? $" +{days}" : $" {days}";
+    private static string DayOffset(int days) => days == 0 ? "" : days > 0 ? $" +{days}" : $" {days.ToString(CultureInfo.InvariantCulture)}";
 
     private static string FormatLeg(FlightBrowserLeg leg)
     {

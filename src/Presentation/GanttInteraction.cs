@@ -51,7 +51,7 @@ public static class GanttInteraction
         double visibleMinutes)
     {
         // Needs at least one flight, as Min and Max throw on an empty list. Departures from 06:00
-        // and arrivals to 18:00 give origin 05:30 and 750 minutes.
+        // and arrivals to 18:00 give origin 05:30 and 780 minutes.
         var origin = flights.Min(f => f.DepartureUtc).AddMinutes(-30);
         double need = (flights.Max(f => f.ArrivalUtc) - origin).TotalMinutes + 30;
         return (origin, Math.Max(visibleMinutes, need));

@@ -128,7 +128,7 @@ public static class GanttLayout
             return c <= 0.04045 ? c / 12.92 : Math.Pow((c + 0.055) / 1.055, 2.4);
         }
         if (background.Length != 7 || background[0] != '#'
-            || !int.TryParse(background.AsSpan(1), NumberStyles.HexNumber,
+            || !int.TryParse(background.AsSpan(1), NumberStyles.AllowHexSpecifier,
                 CultureInfo.InvariantCulture, out var value)) return "#000000";
         var luminance = 0.2126 * Linear(value >> 16 & 255) + 0.7152 * Linear(value >> 8 & 255) + 0.0722 * Linear(value & 255);
         var contrastWhite = (luminance + 0.05) / 0.05;

@@ -186,6 +186,14 @@ public class SessionContext
         SessionEnded?.Invoke(this, EventArgs.Empty);
     }
 
+    /// Ends the session only if its tokens are still the snapshot a refresh started from.
+    internal void EndSession(TokenState expected)
+    {
+        if (Interlocked.CompareExchange(ref _tokens, TokenState.Empty, expected) != expected
+            || expected.Access is null) return;
+        SessionEnded?.Invoke(this, EventArgs.Empty);
+    }
+
     public string? Username { get; private set; }
     public string? FullName { get; private set; }
     public string? Role { get; private set; }

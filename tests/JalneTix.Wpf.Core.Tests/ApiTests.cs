@@ -71,6 +71,15 @@ public class ApiTests
 
         Assert.Equal(1, ended);
         Assert.False(session.IsAuthenticated);
+
+        var (newer, _) = SignedIn();
+        newer.SessionEnded += (_, _) => ended++;
+        await Client(newer, new Answer(_ =>
+        {
+            newer.SignIn(new LoginResponse { Token = "b", RefreshToken = "rb", ExpiresInSeconds = 3600, Username = "bo" });
+            return new HttpResponseMessage(HttpStatusCode.Unauthorized);
+        })).RefreshAsync();
+        Assert.Equal((1, "b"), (ended, newer.Token));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Text.Json;
 using JalneTix.Wpf.Core.Api;
@@ -26,6 +27,7 @@ public class ModelsTests
         };
 
         Assert.Equal("1 NRT 16:00 -1–FRA 04:30 J · 2 FRA 23:30–JFK 01:10 +1 J", row.Route);
+        Assert.Equal(row.Route, InCulture("ar-SA", () => row.Route));
         Assert.Equal("DST", row.DstMarker);
         Assert.Equal("2", row.SchedulesText);
         Assert.Equal("Schedule #11: 25OCT26 – 30NOV26\nSchedule #12: 01DEC26 – 27MAR27", row.PartsTooltip);
@@ -35,6 +37,14 @@ public class ModelsTests
     }
 
     static readonly JsonSerializerOptions Web = new(JsonSerializerDefaults.Web);
+
+    static T InCulture<T>(string name, Func<T> run)
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try { return run(); }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
 
     [Fact]
     public void M1_AuditHistory_ValuesSummariesTargetsAndSearch()
@@ -86,6 +96,7 @@ public class ModelsTests
         Assert.Equal(150, BasicDataBulk.Value("aircraftTypes", new("groundD2I", "INTEGER", "", true), "2:30", null, false));
         Assert.Equal(12, BasicDataBulk.Value("airports", new("mileage", "INTEGER", "", true), "12", null, false));
         Assert.Equal("2026-10-25", BasicDataBulk.Value("periods", new("effective", "DATE", "", false), "2026-10-25", null, false));
+        Assert.Equal("2026-10-25", InCulture("th-TH", () => BasicDataBulk.Value("periods", new("effective", "DATE", "", false), "2026-10-25", null, false)));
         Assert.Equal("Frankfurt", BasicDataBulk.Value("airports", new("name", "TEXT", "", false), "Frankfurt", null, false));
         var type = new BasicDataBulkField("aircraftTypeId", "REFERENCE", "aircraftTypes", true);
         Assert.Equal(7L, BasicDataBulk.Value("routeLegs", type, "", 7, false));

@@ -523,7 +523,7 @@ public class PresentationTests
         Assert.Equal([(new DateTime(2026, 9, 30), new DateTime(2026, 10, 3))], GanttLayout.Requests(new DateTime(2026, 10, 1), new DateTime(2026, 10, 2)));
 
         Assert.Equal(["#B0B0B0", "#C62828", "#1565C0", "#757575"], new long[] { 102, 103, 100, 101 }.Select(id => GanttLayout.FlightColour(Flight(data, id))));
-        Assert.Equal(["#000000", "#FFFFFF", "#FFFFFF", "#000000", "#000000"], new[] { "#FFFFFF", "#000000", "#1565C0", "#FBC02D", "red" }.Select(GanttLayout.TextColour));
+        Assert.Equal(["#000000", "#FFFFFF", "#FFFFFF", "#000000", "#000000", "#000000", "#000000"], new[] { "#FFFFFF", "#000000", "#1565C0", "#FBC02D", "red", "#00000 ", "#  0000" }.Select(GanttLayout.TextColour));
 
         Assert.Equal("LH400/25OCT26 FRA0600 LHR0730 J 320V2 D-AIAA Z [Tail locked] | OVERLAP", GanttLayout.Status(Flight(data, 100), "D-AIAA", local: false));
         Assert.Equal("LH400/25OCT26 FRA0700 LHR0730 J 320V2 D-AIAA Local [Tail locked] | OVERLAP", GanttLayout.Status(Flight(data, 100), "D-AIAA", local: true));
