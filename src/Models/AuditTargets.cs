@@ -18,7 +18,7 @@ public static class AuditTargets {
     var value = entityType == "RULE" ? Value("Rule") : Value("Id") ?? Value("FlightId") ?? Value("ScheduleId") ?? Value("AircraftId");
     // Unsaved records with an empty or zero id have no audit trail to show.
     if (value is null || value.ToString() is "" or "0") return null;
-    var label = Value("EntityKey") ?? Value("Name") ?? Value("Username") ?? Value("Tail") ?? Value("Rule");
+    var label = Value("EntityKey") ?? Value("Name") ?? Value("Tail") ?? Value("Username") ?? Value("Rule");
     // A non-numeric id leaves the numeric id null, and the label falls back to the id text.
     return new AuditEntity(entityType, long.TryParse(value.ToString(), out var id) ? id : null, label?.ToString() ?? value.ToString()!, "SUBJECT");
   }
