@@ -10,8 +10,8 @@ public static class DateTimeEntry
     {
         // The four-digit year mask is used when a nine-character date is pasted, or when an
         // existing nine-character value is not wholly replaced by the selection.
-        var pasteYearSupplied = kind == DateTimeEntryKind.Date && (paste && input.Trim().Length == 9 || text.Length == 9 && length < text.Length);
-        var slots = Slots(text, kind, pasteYearSupplied);
+        var fourDigitYear = kind == DateTimeEntryKind.Date && (paste && input.Trim().Length == 9 || text.Length == 9 && length < text.Length);
+        var slots = Slots(text, kind, fourDigitYear);
         var caret = Math.Clamp(start, 0, slots.Length);
         Clear(slots, caret, length, kind);
         var source = paste ? input.Trim() : input;

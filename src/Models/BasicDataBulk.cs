@@ -33,11 +33,11 @@ public static class BasicDataBulk
     public static readonly string[] Lists = ["routeLegs", "airports", "cities", "countries", "aircraftTypes", "aircraft", "airlines", "dst"];
 
     /// <summary>
-    /// Only non-negative whole seconds are shown as durations. Any other text is returned as typed.
+    /// Only non-negative whole minutes are shown as durations. Any other text is returned as typed.
     /// </summary>
     public static string PreviewValue(string field, string value) =>
-        (field is "flightDuration" or "tolerance") && int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var seconds) && seconds >= 0
-            ? Duration.Format(seconds)
+        (field is "flightDuration" or "tolerance") && int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var minutes) && minutes >= 0
+            ? Duration.Format(minutes)
             : value;
 
     /// <summary>
@@ -71,14 +71,14 @@ public static class BasicDataBulk
             || (list == "aircraftTypes" && field.Name.StartsWith("ground", StringComparison.Ordinal));
         var offset = list == "cities" && field.Name == "offset"
             || list == "dst" && field.Name == "adjustment";
-        // All three parsers write to the same seconds variable, so the result is always a whole
+        // All three parsers write to the same number variable, so the result is always a whole
         // number.
-        var parsed = duration ? Duration.TryParse(text, out var seconds)
-            : offset ? UtcOffset.TryParse(text, out seconds)
-            : int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out seconds);
+        var parsed = duration ? Duration.TryParse(text, out var number)
+            : offset ? UtcOffset.TryParse(text, out number)
+            : int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number);
         var format = duration ? " (H:MM)" : offset ? " (+h:mm)" : " number";
         if (!parsed) throw new FormatException($"Enter a valid {field.Name}{format}.");
-        return seconds;
+        return number;
     }
 }
 

@@ -18,16 +18,16 @@ public static class GanttHover
         double chartY = y - headerHeight + verticalOffset;
         var label = visibleLabels
             .LastOrDefault(c => c.Priority < 5 && c.Bounds.Contains(x - frozenWidth, chartY));
-        var title = label is null ? null : hit.Row?.Row.Flights.FirstOrDefault(flight => flight.Id == label.FlightId);
+        var resolved = label is null ? null : hit.Row?.Row.Flights.FirstOrDefault(flight => flight.Id == label.FlightId);
         // Band fallback runs only with no event hit: a 42-high strip from 3 below the flight top,
         // spanning its bar; the last bar wins.
-        if (title is null && hit.Event is null) title = hit.Row?.Row.Flights.LastOrDefault(candidate => new ChartRect(
+        if (resolved is null && hit.Event is null) resolved = hit.Row?.Row.Flights.LastOrDefault(candidate => new ChartRect(
             GanttLayout.Bar(candidate, origin, scale, hit.Row.FlightTop(candidate.Id)).X,
             hit.Row.FlightTop(candidate.Id) + 3,
             GanttLayout.Bar(candidate, origin, scale, hit.Row.FlightTop(candidate.Id)).Width, 42)
             .Contains(x - frozenWidth, chartY));
         // A resolved flight clears any event hit.
-        return title is null ? hit : hit with { Flight = title, Event = null };
+        return resolved is null ? hit : hit with { Flight = resolved, Event = null };
     }
 
     /// <summary>The full audit line, or null when there is nothing to show.</summary>

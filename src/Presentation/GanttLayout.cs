@@ -201,7 +201,7 @@ public static class GanttLayout
                     }
                 }
             }
-            if (HasGroundContinuity(previous, f) && f.GroundMinutesBefore is { } gt and >= 0 and <= 180)
+            if (HasGroundContinuity(previous, f) && f.GroundMinutesBefore is { } groundMinutes and >= 0 and <= 180)
             {
                 var previousRight = TimeToX(previous!.ArrivalUtc, origin, scale);
                 var currentLeft = b.X;
@@ -209,7 +209,7 @@ public static class GanttLayout
                 // gaps of 0 to 180 minutes.
                 if (currentLeft - previousRight >= 30)
                 {
-                    var text = Duration.Format(f.GroundMinutesBefore.Value);
+                    var text = Duration.Format(groundMinutes);
                     var labelWidth = measure(text);
                     var labelX = (previousRight + currentLeft - labelWidth) / 2;
                     if (labelX >= Math.Max(0, previousRight) && labelX + labelWidth <= Math.Min(width, currentLeft))
@@ -230,19 +230,19 @@ public static class GanttLayout
             }
         }
         var result = new List<FlightLabel>();
-        var placedTimes = new HashSet<long>();
+        var placedDesignators = new HashSet<long>();
         // Placement is greedy by priority, so designators claim space before stations, times,
         // durations and ground labels.
         foreach (var candidate in candidates.OrderBy(c => c.Priority))
         {
             // Stations, times and block duration (priorities 2 to 4) are shown only if that
             // flight's designator was placed.
-            if (candidate.Priority is > 1 and < 5 && !placedTimes.Contains(candidate.FlightId)) continue;
+            if (candidate.Priority is > 1 and < 5 && !placedDesignators.Contains(candidate.FlightId)) continue;
             if (result.Any(p => p.Bounds.Intersects(candidate.Bounds))) continue;
             if (reserved?.Any(r => r.Intersects(candidate.Bounds)) == true) continue;
             result.Add(candidate);
             // Only a placed designator enables the lower-priority labels of its flight.
-            if (candidate.Priority == 1) placedTimes.Add(candidate.FlightId);
+            if (candidate.Priority == 1) placedDesignators.Add(candidate.FlightId);
         }
         return result;
     }
@@ -259,15 +259,15 @@ public static class GanttLayout
         // once, with names taken from its first copy.
         foreach (var typeGroup in windows.SelectMany(w => w.Groups).GroupBy(g => g.AircraftTypeId))
         {
-            var group0 = typeGroup.First();
-            var group = new GanttGroup { AircraftTypeId = group0.AircraftTypeId, AircraftTypeName = group0.AircraftTypeName, IataCode = group0.IataCode, IcaoCode = group0.IcaoCode };
+            var firstGroup = typeGroup.First();
+            var group = new GanttGroup { AircraftTypeId = firstGroup.AircraftTypeId, AircraftTypeName = firstGroup.AircraftTypeName, IataCode = firstGroup.IataCode, IcaoCode = firstGroup.IcaoCode };
             foreach (var aircraft in typeGroup.SelectMany(g => g.Rows).GroupBy(r => r.AircraftId))
             {
-                var row0 = aircraft.First();
+                var firstRow = aircraft.First();
                 group.Rows.Add(new GanttRow
                 {
-                    AircraftId = row0.AircraftId, Seq = row0.Seq, Tail = row0.Tail, Registration = row0.Registration,
-                    AirlineId = row0.AirlineId, AirlineCode = row0.AirlineCode, Spare = row0.Spare, ValidFrom = row0.ValidFrom, ValidTo = row0.ValidTo,
+                    AircraftId = firstRow.AircraftId, Seq = firstRow.Seq, Tail = firstRow.Tail, Registration = firstRow.Registration,
+                    AirlineId = firstRow.AirlineId, AirlineCode = firstRow.AirlineCode, Spare = firstRow.Spare, ValidFrom = firstRow.ValidFrom, ValidTo = firstRow.ValidTo,
                     InServiceWholeWindow = aircraft.All(r => r.InServiceWholeWindow),
                     Flights = Unique(aircraft.SelectMany(r => r.Flights)),
                     HasNotes = aircraft.Any(r => r.HasNotes), HasProblems = aircraft.Any(r => r.HasProblems),

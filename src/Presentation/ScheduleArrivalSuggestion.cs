@@ -38,12 +38,12 @@ public static class ScheduleArrivalSuggestion
         LookupRef origin, LookupRef destination, IReadOnlyList<DstRule> rules)
     {
         var localDeparture = effectiveDate.ToDateTime(departure);
-        var original = rules
+        var originAdjustment = rules
             .Where(rule => Applies(rule, origin.Id, localDeparture))
             .Sum(rule => rule.Adjustment);
         // Offsets are minutes east of UTC: 10:00 at +60 with a 60 DST adjustment is 08:00 UTC.
         // Both offsets must be non-null, or Value throws.
-        var utc = localDeparture.AddMinutes(-origin.Offset!.Value - original);
+        var utc = localDeparture.AddMinutes(-origin.Offset!.Value - originAdjustment);
         var arrivalUtc = utc.AddMinutes(durationMinutes);
         var arrival = arrivalUtc.AddMinutes(destination.Offset!.Value);
         // Destination DST is tested on the already-adjusted local time, and only the first active

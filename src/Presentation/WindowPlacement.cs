@@ -18,10 +18,10 @@ public static class WindowPlacement
         if (!area.IsValid || bounds.Width > area.Width || bounds.Height > area.Height) return false;
         // The window must overlap the work area by at least 100 px horizontally. For example, Left
         // -50 and Width 200 on an area starting at 0 leaves 150.
-        var right = Math.Min(bounds.Right, area.Right) - Math.Max(bounds.Left, area.Left);
+        var horizontalOverlap = Math.Min(bounds.Right, area.Right) - Math.Max(bounds.Left, area.Left);
         // The top 50 px strip must be inside the work area so the window can still be grabbed.
         var titleVertical = Math.Min(bounds.Top + 50, area.Bottom) - Math.Max(bounds.Top, area.Top);
-        return right >= 100 && titleVertical >= 50;
+        return horizontalOverlap >= 100 && titleVertical >= 50;
     }
 
     public static WindowPlacementDecision Resolve(SavedWindowPlacement? saved, IReadOnlyList<WindowScreen> screens, string? preferredMonitor)
