@@ -29,7 +29,7 @@ public static class CancelledFlightPacking
         var width = Math.Max(measure(Heading(flight)), measure(Times(flight, local)));
         // The span is as wide as the bar or the longer of the two text lines, whichever is larger,
         // so the text is never covered.
-        return new(bar.X, 0, Math.Max(bar.Width, width) + Gap, 48);
+        return new(bar.X, 0, Math.Max(bar.Width, width) + Gap, GanttLayout.RowHeight);
     }
 
     public static List<ChartRow> Pack(
@@ -40,11 +40,11 @@ public static class CancelledFlightPacking
         var top = 0d;
         var end = origin.AddMinutes(width / scale);
         // The zoom factor is held between 1 and 2.5, giving a lane height between 48 and 120.
-        var laneHeight = 48 * Math.Clamp(rowZoom, 1, 2.5);
+        var laneHeight = GanttLayout.RowHeight * Math.Clamp(rowZoom, 1, 2.5);
         foreach (var chart in rows)
         {
             // An 8-unit gap is left wherever the group changes between consecutive rows.
-            if (packed.Count > 0 && packed[^1].Group != chart.Group) top += 8;
+            if (packed.Count > 0 && packed[^1].Group != chart.Group) top += GanttLayout.SeparatorHeight;
             var flights = chart.Row.Flights
                 .Where(flight => flight.DepartureUtc < end && flight.ArrivalUtc > origin)
                 .ToList();
@@ -61,7 +61,7 @@ public static class CancelledFlightPacking
             }
             // Every flight starts centred in the first lane. For example, a lane height of 72
             // gives an offset of 12.
-            var offsets = chart.Row.Flights.ToDictionary(flight => flight.Id, _ => (laneHeight - 48) / 2);
+            var offsets = chart.Row.Flights.ToDictionary(flight => flight.Id, _ => (laneHeight - GanttLayout.RowHeight) / 2);
             // Departure order, then Id, keeps the lane choice stable from one redraw to the next.
             foreach (var flight in flights.Where(flight => flight.Cancelled).OrderBy(flight => flight.DepartureUtc).ThenBy(flight => flight.Id))
             {

@@ -14,10 +14,10 @@ public record ChartRow
         GanttGroup Group,
         GanttRow Row,
         double Top,
-        double Height = 48.0,
+        double Height = GanttLayout.RowHeight,
         IReadOnlyDictionary<long, double>? FlightOffsets = null,
         int Levels = 1,
-        double LaneHeight = 48.0)
+        double LaneHeight = GanttLayout.RowHeight)
     {
         this.Group = Group;
         this.Row = Row;

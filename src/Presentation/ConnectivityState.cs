@@ -35,7 +35,7 @@ namespace JalneTix.Wpf.Core.Presentation
             // Offset assumes the server stamped its time at the midpoint of the round trip, e.g.
             // sent 1000, received 1200, server 1500 gives +400 ms. Halving each term avoids
             // overflowing the sum of two large epoch values.
-            ClockOffsetMs = ping.ServerEpochMs - ((sentEpochMs / 2.0 + receivedEpochMs / 2.0));
+            ClockOffsetMs = ping.ServerEpochMs - (sentEpochMs / 2.0 + receivedEpochMs / 2.0);
             // Expiry is kept in server time; it is cleared when the ping carries no session
             // expiry.
             _expiryEpochMs = ping.Session?.ExpiresInSeconds is { } seconds ? ping.ServerEpochMs + seconds * 1000.0 : null;

@@ -20,10 +20,9 @@ public static class GanttPan
         double deltaX, double deltaY, double pixelsPerMinute, double verticalMaximum)
     {
         ArgumentOutOfRangeException.ThrowIfNegativeOrZero(pixelsPerMinute);
-        const long MinuteTicks = TimeSpan.TicksPerMinute;
         // Drag distance becomes ticks through decimal: 120 px at 2 px/min is 60 minutes,
         // 36,000,000,000 ticks. The window moves opposite to the pointer.
-        var shift = (decimal)(deltaX / pixelsPerMinute) * MinuteTicks;
+        var shift = (decimal)(deltaX / pixelsPerMinute) * TimeSpan.TicksPerMinute;
         // Clamping in decimal before the cast keeps a long drag near the calendar's ends from
         // overflowing long or throwing in the DateTime constructor.
         var ticks = (long)Math.Clamp(

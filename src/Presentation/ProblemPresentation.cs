@@ -63,7 +63,7 @@ public static class ProblemPresentation
         {
             // The hit area is the marker grown by 2 px on every side, so an 8 px marker takes
             // clicks over 12 px.
-            var target = ProblemPresentation.Marker(item,
+            var target = Marker(item,
                 start, scale, row.FlightTop(item.Id), width);
             return new ChartRect(target.X - 2, target.Y - 2,
                 target.Width + 4, target.Height + 4);
